@@ -1,0 +1,20 @@
+using System.Web;
+using System.Web.Http;
+
+namespace LorbeRia.CoreAPI.Areas.HelpPage
+{
+    /// <summary>
+    /// Use this class to customize the Help Page.
+    /// For example you can set a custom <see cref="System.Web.Http.Description.IDocumentationProvider"/> to supply the documentation
+    /// or you can provide the samples for the requests/responses.
+    /// </summary>
+    public static class HelpPageConfig
+    {
+        public static void Register(HttpConfiguration config)
+        {
+            config.SetSampleForMediaType(
+                new TextSample("Binary JSON content. See http://bsonspec.org for details."),
+                new System.Net.Http.Headers.MediaTypeHeaderValue("application/bson"));
+        }
+    }
+}
