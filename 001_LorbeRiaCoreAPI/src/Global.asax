@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="LorbeRia.CoreAPI.WebApiApplication" Language="C#" %>

@@ -1,0 +1,8 @@
+namespace LorbeRia.Entities.DataStore
+{
+    public class ts_Banking_CustomerAccountType
+    {
+        public int ID { get; set; }
+        public string AccountType { get; set; }
+    }
+}

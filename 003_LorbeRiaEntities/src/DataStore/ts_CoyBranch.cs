@@ -1,0 +1,8 @@
+namespace LorbeRia.Entities.DataStore
+{
+    public class ts_CoyBranch
+    {
+        public int ID { get; set; }
+        public string brID { get; set; }
+    }
+}
