@@ -229,11 +229,10 @@ END //
 -- last two digits plus one.
 CREATE OR REPLACE PROCEDURE sp_GenerateCustCode(IN p_CustomerId VARCHAR(20))
 BEGIN
-    DECLARE v_LastCode VARCHAR(20);
-    SELECT TRIM(CCode) INTO v_LastCode FROM ts_Banking_Customers ORDER BY ID DESC LIMIT 1;
-    UPDATE ts_Banking_Customers
-    SET CCode = CONCAT(LEFT(v_LastCode, 4), CAST(RIGHT(v_LastCode, 2) AS UNSIGNED) + 1)
-    WHERE ID = p_CustomerId;
+    UPDATE ts_Banking_Customers c
+    JOIN (SELECT TRIM(CCode) AS LastCode FROM ts_Banking_Customers ORDER BY ID DESC LIMIT 1) last
+    SET c.CCode = CONCAT(LEFT(last.LastCode, 4), CAST(RIGHT(last.LastCode, 2) AS UNSIGNED) + 1)
+    WHERE c.ID = p_CustomerId;
 END //
 
 CREATE OR REPLACE PROCEDURE spd_LoanAccountApplication(IN p_Customer VARCHAR(20), IN p_Amount DECIMAL(18, 2), IN p_Tenor INT,
