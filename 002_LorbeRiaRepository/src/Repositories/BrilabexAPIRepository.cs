@@ -925,7 +925,7 @@ namespace LorbeRia.Repository.Repositories
             }
             if (db.SaveChanges() > 0)
             {
-                return "Successful";
+                return "Success";
             }
             else
             {
