@@ -4,7 +4,6 @@ namespace LorbeRia.Entities.DataStore
 
     public class spd_ViewRepaymentSchedule_Result2
     {
-        public int InstallmentNo { get; set; }
         public DateTime DueDate { get; set; }
         public decimal Principal { get; set; }
         public decimal Interest { get; set; }
