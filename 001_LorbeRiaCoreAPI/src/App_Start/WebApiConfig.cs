@@ -1,6 +1,7 @@
 using LorbeRia.Repository.Interfaces;
 using LorbeRia.Repository.Repositories;
 using Microsoft.Practices.Unity;
+using System.Net.Http.Formatting;
 using System.Web.Http;
 using Unity.WebApi;
 
@@ -13,6 +14,7 @@ namespace LorbeRia.CoreAPI
             var container = new UnityContainer();
             container.RegisterType<IBrilabexAPIRepository, BrilabexAPIRepository>();
             config.DependencyResolver = new UnityDependencyResolver(container);
+            config.Formatters.Add(new BsonMediaTypeFormatter());
 
             config.MapHttpAttributeRoutes();
         }
