@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using Xunit;
 
@@ -41,9 +42,12 @@ namespace LorbeRia.Tests
             };
         }
 
-        private long Count(string table, string where = "")
+        /// <summary>
+        /// Counts the table's rows of this test's reference; the condition's values are bound as @p1, @p2, ...
+        /// </summary>
+        private long Count(string table, string where = "", params object[] values)
         {
-            return Convert.ToInt64(Sql("SELECT COUNT(*) FROM " + table + " WHERE Ref = @p0" + where, reference));
+            return Convert.ToInt64(Sql("SELECT COUNT(*) FROM " + table + " WHERE Ref = @p0" + where, new object[] { reference }.Concat(values).ToArray()));
         }
 
         [Fact]
@@ -60,10 +64,9 @@ namespace LorbeRia.Tests
                 Assert.Equal(HttpStatusCode.Created, posted.Status);
                 Assert.Equal("Operation was successful", posted.Message);
                 string batchRef = (batch + postingType).ToString().PadLeft(10, '0');
-                string legs = " AND BatchRef = '" + batchRef + "'";
-                Assert.Equal(1L, Count("ts_Finance_Transaction", legs + " AND AccountID = '" + drGL + "' AND DebitAmt = 250 AND CreditAmt = 0"));
-                Assert.Equal(1L, Count("ts_Finance_Transaction", legs + " AND AccountID = '" + crGL + "' AND DebitAmt = 0 AND CreditAmt = 250"));
-                Assert.Equal(counterpartyRows[postingType], Count("ts_Finance_CounterpartyTransaction", legs));
+                Assert.Equal(1L, Count("ts_Finance_Transaction", " AND BatchRef = @p1 AND AccountID = @p2 AND DebitAmt = 250 AND CreditAmt = 0", batchRef, drGL));
+                Assert.Equal(1L, Count("ts_Finance_Transaction", " AND BatchRef = @p1 AND AccountID = @p2 AND DebitAmt = 0 AND CreditAmt = 250", batchRef, crGL));
+                Assert.Equal(counterpartyRows[postingType], Count("ts_Finance_CounterpartyTransaction", " AND BatchRef = @p1", batchRef));
             }
         }
 
@@ -98,8 +101,8 @@ namespace LorbeRia.Tests
 
             Assert.Equal(HttpStatusCode.Created, debit.Status);
             Assert.Equal(HttpStatusCode.Created, credit.Status);
-            Assert.Equal(1L, Count("ts_Finance_Transaction", " AND AccountID = '" + drGL + "' AND DebitAmt = 75 AND CreditAmt = 0"));
-            Assert.Equal(1L, Count("ts_Finance_Transaction", " AND AccountID = '" + crGL + "' AND DebitAmt = 0 AND CreditAmt = 75"));
+            Assert.Equal(1L, Count("ts_Finance_Transaction", " AND AccountID = @p1 AND DebitAmt = 75 AND CreditAmt = 0", drGL));
+            Assert.Equal(1L, Count("ts_Finance_Transaction", " AND AccountID = @p1 AND DebitAmt = 0 AND CreditAmt = 75", crGL));
             Assert.Equal(1L, Count("ts_Finance_CounterpartyTransaction"));
         }
 
