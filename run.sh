@@ -10,10 +10,11 @@ RUN="$ROOT/.run"
 mkdir -p "$RUN"
 export MONO_IOMAP=all
 
-if ! command -v fastcgi-mono-server4 >/dev/null || ! command -v mariadbd >/dev/null || ! command -v nginx >/dev/null; then
+if ! command -v fastcgi-mono-server4 >/dev/null || ! command -v mariadbd >/dev/null || ! command -v nginx >/dev/null \
+    || ! command -v curl >/dev/null; then
     apt-get update
     DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete mono-fastcgi-server4 nginx-light \
-        libmono-microsoft-web-infrastructure1.0-cil mariadb-server
+        libmono-microsoft-web-infrastructure1.0-cil mariadb-server curl
 fi
 
 if ! mysqladmin ping >/dev/null 2>&1; then
