@@ -24,8 +24,8 @@ namespace LorbeRia.Tests
             return new
             {
                 postingType = postingType.ToString(), transactionType = "1", amount = amount, valueDate = "2026-12-01", refNumber = reference,
-                chequeNumber = "", drGLAccount = drGL, crGLAccount = crGLAccount ?? crGL, drCustomerAccount = "1000000001",
-                crCustomerAccount = "1000000002", drProductCode = "SAV", crProductCode = "CUR", drNarration = narration, crNarration = narration,
+                chequeNumber = "", drGLAccount = drGL, crGLAccount = crGLAccount ?? crGL, drCustomerAccount = "D" + reference,
+                crCustomerAccount = "C" + reference, drProductCode = "SAV", crProductCode = "CUR", drNarration = narration, crNarration = narration,
                 misCode = misCode ?? reference, companyCode = company ?? reference, sourceBranch = branch ?? reference,
                 destinationBranch = reference, postedBy = user ?? reference, approvedBy = reference
             };
@@ -36,7 +36,7 @@ namespace LorbeRia.Tests
             return new
             {
                 postingType = postingType, postLegType = postLegType, transactionType = "1", amount = amount, valueDate = "2026-12-01",
-                refNumber = reference, glAccount = glAccount ?? (postLegType == "2" ? drGL : crGL), customerAccount = "1000000001",
+                refNumber = reference, glAccount = glAccount ?? (postLegType == "2" ? drGL : crGL), customerAccount = "D" + reference,
                 customerCode = "C001", productCode = "SAV", isCustomer = false, narration = "Bulk", misCode = reference,
                 companyCode = reference, sourceBranch = reference, postedBy = reference, approvedBy = reference
             };
