@@ -78,6 +78,14 @@ namespace LorbeRia.Tests
         }
 
         /// <summary>
+        /// The four characters that saveCustomer keeps of the last customer's code.
+        /// </summary>
+        protected static string CodePrefix()
+        {
+            return Unique("C").Substring(0, 4).ToUpper();
+        }
+
+        /// <summary>
         /// Runs SQL with the values bound as @p0, @p1, ... and returns the first column of the first row.
         /// </summary>
         protected static object Sql(string sql, params object[] values)

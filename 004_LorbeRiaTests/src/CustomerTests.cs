@@ -9,11 +9,6 @@ namespace LorbeRia.Tests
 {
     public class CustomerTests : ApiTestBase
     {
-        private static string CodePrefix()
-        {
-            return Unique("C").Substring(0, 4).ToUpper();
-        }
-
         private static object NewCustomer(string bvn = "22211133344", string email = "ada@example.com")
         {
             return new

@@ -7,7 +7,7 @@ namespace LorbeRia.Tests
 {
     public class LoanTests : ApiTestBase
     {
-        private readonly string customer = Unique("L").Substring(0, 4).ToUpper() + "10";
+        private readonly string customer = CodePrefix() + "10";
         private readonly string bvn = Unique("B");
 
         public LoanTests()
