@@ -200,6 +200,12 @@ INSERT INTO ts_FinanceCurrentDate (ID, CurrentDate) VALUES (1, CURDATE())
     ON DUPLICATE KEY UPDATE ID = ID;
 INSERT INTO ts_Banking_CustomerAccountType (ID, AccountType) VALUES (1, 'Individual'), (2, 'Corporate')
     ON DUPLICATE KEY UPDATE AccountType = VALUES(AccountType);
+-- The opening customer whose code saveCustomer follows, and the opening ledger row whose batch
+-- generateBatchNumber follows.
+INSERT INTO ts_Banking_Customers (ID, CCode, CSName) VALUES (1, '100010', 'Opening customer')
+    ON DUPLICATE KEY UPDATE ID = ID;
+INSERT INTO ts_Finance_Transaction (ID, BatchRef, Description) VALUES (1, '0000000000', 'Opening ledger row')
+    ON DUPLICATE KEY UPDATE ID = ID;
 
 DELIMITER //
 
@@ -225,12 +231,13 @@ BEGIN
     ORDER BY c.ID;
 END //
 
--- The code is made as saveCustomer makes one: the last customer's first four characters, then its
--- last two digits plus one.
+-- The code is made as saveCustomer makes one: the first four characters of the last other customer
+-- that has a code, then its last two digits plus one.
 CREATE OR REPLACE PROCEDURE sp_GenerateCustCode(IN p_CustomerId VARCHAR(20))
 BEGIN
     UPDATE ts_Banking_Customers c
-    JOIN (SELECT TRIM(CCode) AS LastCode FROM ts_Banking_Customers ORDER BY ID DESC LIMIT 1) last
+    JOIN (SELECT TRIM(CCode) AS LastCode FROM ts_Banking_Customers
+        WHERE ID <> p_CustomerId AND TRIM(CCode) <> '' ORDER BY ID DESC LIMIT 1) last
     SET c.CCode = CONCAT(LEFT(last.LastCode, 4), CAST(RIGHT(last.LastCode, 2) AS UNSIGNED) + 1)
     WHERE c.ID = p_CustomerId;
 END //

@@ -129,8 +129,8 @@ namespace LorbeRia.Tests
         public void GeneratingCustomerCodeFollowsTheLastCustomer()
         {
             string prefix = CodePrefix();
-            int id = SeedCustomer("OLD");
             SeedCustomer(prefix + "15");
+            int id = SeedCustomer(null);
             var repository = new BrilabexAPIRepository(new BrilaBexFundManagerEntities(), new MobileApprovalEntities());
 
             int changed = repository.GenerateCustCode(id.ToString());

@@ -20,6 +20,10 @@ namespace LorbeRia.Tests
             Assert.Contains("surname", api.Text);
             Assert.Contains("application/bson", api.Text);
             Assert.Contains("Binary JSON content. See http://bsonspec.org for details.", api.Text);
+
+            Reply unknown = Get("Help/Api/GET-api-v9-nothing", null);
+            Assert.Equal(HttpStatusCode.OK, unknown.Status);
+            Assert.Contains("An error occurred while processing your request.", unknown.Text);
         }
     }
 }
