@@ -232,13 +232,14 @@ BEGIN
 END //
 
 -- The code is made as saveCustomer makes one: the first four characters of the last other customer
--- that has a code, then its last two digits plus one.
+-- that has a code, then the number after them plus one, at least as wide as that number was.
 CREATE OR REPLACE PROCEDURE sp_GenerateCustCode(IN p_CustomerId VARCHAR(20))
 BEGIN
     UPDATE ts_Banking_Customers c
-    JOIN (SELECT TRIM(CCode) AS LastCode FROM ts_Banking_Customers
+    JOIN (SELECT TRIM(CCode) AS LastCode, CAST(SUBSTRING(TRIM(CCode), 5) AS UNSIGNED) + 1 AS NextNumber FROM ts_Banking_Customers
         WHERE ID <> p_CustomerId AND TRIM(CCode) <> '' ORDER BY ID DESC LIMIT 1) last
-    SET c.CCode = CONCAT(LEFT(last.LastCode, 4), CAST(RIGHT(last.LastCode, 2) AS UNSIGNED) + 1)
+    SET c.CCode = CONCAT(LEFT(last.LastCode, 4),
+        LPAD(last.NextNumber, GREATEST(CHAR_LENGTH(last.LastCode) - 4, CHAR_LENGTH(last.NextNumber)), '0'))
     WHERE c.ID = p_CustomerId;
 END //
 

@@ -53,6 +53,10 @@ namespace LorbeRia.Tests
             Assert.Equal(prefix + "12", Sql("SELECT CustCode FROM ts_Banking_CASA WHERE NubanAccountNumber = @p0", secondNumber));
             Assert.Equal("22211133344", Sql("SELECT FingerPrintID FROM ts_Banking_Customers WHERE CCode = @p0", prefix + "11"));
             Assert.Equal("ada@example.com", Sql("SELECT Email FROM ts_Banking_CASAAlerts WHERE AccountNo = @p0", prefix + "12"));
+
+            SeedCustomer(prefix + "100");
+            Reply third = Post("api/v1/customer/add", NewCustomer());
+            Assert.Equal(prefix + "101", Sql("SELECT CustCode FROM ts_Banking_CASA WHERE NubanAccountNumber = @p0", third.Message.Split(' ').Last()));
         }
 
         [Fact]
@@ -78,7 +82,7 @@ namespace LorbeRia.Tests
 
             Assert.Equal(HttpStatusCode.Created, updated.Status);
             Assert.Equal("Eze|Ngozi|Chi|ngozi@example.com|08039999999",
-                Sql("SELECT CONCAT_WS('|', CSName, CFName, CName, CPEmail, CHPhone) FROM ts_Banking_Customers WHERE CCode = @p0", code));
+                Sql("SELECT CONCAT_WS('|', CSName, CFName, CName, CPEmail, CMphone) FROM ts_Banking_Customers WHERE CCode = @p0", code));
         }
 
         [Fact]

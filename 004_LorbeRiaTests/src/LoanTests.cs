@@ -103,6 +103,11 @@ namespace LorbeRia.Tests
 
             Reply loan = Get("api/v1/loan/" + awaiting, null);
             Assert.Equal("5,000.00", (string)loan.Json["Payload"]["loanAmount"]);
+
+            string noOtherName = CodePrefix() + "20";
+            Sql("INSERT INTO ts_Banking_Customers (CCode, CSName, CFName) VALUES (@p0, 'Okafor', 'Ada'); "
+                + "UPDATE ts_Banking_LoanLease SET CustCode = @p0 WHERE ID = @p1", noOtherName, other);
+            Assert.Equal("Ada Okafor", (string)Get("api/v1/loan/" + other, null).Json["Payload"]["benficiaryName"]);
         }
 
         [Fact]
@@ -145,6 +150,10 @@ namespace LorbeRia.Tests
             Reply noCustomer = Post("api/v1/loanapplication/add", new { Customer = "", Amount = 100m, Tenor = 1, Rate = 1m, EffectiveDate = DateTime.Today, PaymentFrequency = "Monthly", ProductType = "Loan" });
             Assert.Equal(HttpStatusCode.NotFound, noCustomer.Status);
             Assert.Equal("Customer can not be empty", noCustomer.Message);
+
+            Reply negative = Post("api/v1/loanapplication/add", new { Customer = customer, Amount = -100m, Tenor = 1, Rate = 1m, EffectiveDate = DateTime.Today, PaymentFrequency = "Monthly", ProductType = "Loan" });
+            Assert.Equal(HttpStatusCode.NotFound, negative.Status);
+            Assert.Equal("Transaction amount must be greater than zero", negative.Message);
         }
 
         [Fact]
@@ -181,6 +190,10 @@ namespace LorbeRia.Tests
             Assert.Equal(account, (string)status.Json["result"]["ProductAcctNo"]);
             Assert.Equal(1200m, (decimal)status.Json["result"]["Amount_Disbused"]);
             Assert.Equal(50m, (decimal)status.Json["result"]["Defaulted_Amount"]);
+
+            Reply noStatus = Get("api/v1/GetLoanLeaseBVN/" + Unique("B"));
+            Assert.Equal(HttpStatusCode.NotFound, noStatus.Status);
+            Assert.Equal("Invalid LoanLease bvn ", noStatus.Message);
 
             Reply none = Get("api/v1/loanstatement?AccountNo=NOACCOUNT");
             Assert.Equal(HttpStatusCode.NotFound, none.Status);

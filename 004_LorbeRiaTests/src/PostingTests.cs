@@ -19,13 +19,13 @@ namespace LorbeRia.Tests
         }
 
         private object Posting(int postingType, decimal amount = 250m, string narration = "Transfer", string crGLAccount = null,
-            string user = null, string branch = null, string misCode = null, string company = null)
+            string user = null, string branch = null, string misCode = null, string company = null, string drProductCode = "SAV", string crProductCode = "CUR")
         {
             return new
             {
                 postingType = postingType.ToString(), transactionType = "1", amount = amount, valueDate = "2026-12-01", refNumber = reference,
                 chequeNumber = "", drGLAccount = drGL, crGLAccount = crGLAccount ?? crGL, drCustomerAccount = "D" + reference,
-                crCustomerAccount = "C" + reference, drProductCode = "SAV", crProductCode = "CUR", drNarration = narration, crNarration = narration,
+                crCustomerAccount = "C" + reference, drProductCode = drProductCode, crProductCode = crProductCode, drNarration = narration, crNarration = narration,
                 misCode = misCode ?? reference, companyCode = company ?? reference, sourceBranch = branch ?? reference,
                 destinationBranch = reference, postedBy = user ?? reference, approvedBy = reference
             };
@@ -68,6 +68,12 @@ namespace LorbeRia.Tests
                 Assert.Equal(1L, Count("ts_Finance_Transaction", " AND BatchRef = @p1 AND AccountID = @p2 AND DebitAmt = 0 AND CreditAmt = 250", batchRef, crGL));
                 Assert.Equal(counterpartyRows[postingType], Count("ts_Finance_CounterpartyTransaction", " AND BatchRef = @p1", batchRef));
             }
+
+            Sql("INSERT INTO ts_Finance_Transaction (BatchRef) VALUES (@p0)", reference);
+            Post("api/v1/transaction/add", Posting(3, drProductCode: ""));
+            Post("api/v1/transaction/add", Posting(3, crProductCode: ""));
+            Assert.Equal(1L, Count("ts_Finance_CounterpartyTransaction", " AND BatchRef = @p1 AND DebitAmount = 250 AND ProductCode = 'CUR'", (batch + 5).ToString().PadLeft(10, '0')));
+            Assert.Equal(1L, Count("ts_Finance_CounterpartyTransaction", " AND BatchRef = @p1 AND CreditAmount = 250 AND ProductCode = 'SAV'", (batch + 6).ToString().PadLeft(10, '0')));
         }
 
         [Fact]
@@ -77,6 +83,7 @@ namespace LorbeRia.Tests
             {
                 Tuple.Create(Posting(1, narration: " "), "Narration can not be empty"),
                 Tuple.Create(Posting(1, amount: 0m), "Transaction amount must be greater than zero"),
+                Tuple.Create(Posting(1, amount: -50m), "Transaction amount must be greater than zero"),
                 Tuple.Create(Posting(1, crGLAccount: "NOGL"), "NOGL was not found in Brilabex Application"),
                 Tuple.Create(Posting(1, user: "nobody"), "nobody was not found in Brilabex Application"),
                 Tuple.Create(Posting(1, branch: "NOBR"), "The supplied source branch was not found in Brilabex"),
@@ -130,6 +137,10 @@ namespace LorbeRia.Tests
             Assert.Equal("Operation was successful", saved.Message);
             Assert.Equal(3L, Count("ts_Finance_Transaction"));
             Assert.Equal(100m, Sql("SELECT SUM(CreditAmt) FROM ts_Finance_Transaction WHERE Ref = @p0", reference));
+
+            Reply customerToGL = Post("api/v2/transaction/bulk/save", new[] { Leg("2", 20m, "4"), Leg("1", 20m, "4") });
+            Assert.Equal(HttpStatusCode.Created, customerToGL.Status);
+            Assert.Equal(1L, Count("ts_Finance_CounterpartyTransaction"));
         }
 
         [Fact]

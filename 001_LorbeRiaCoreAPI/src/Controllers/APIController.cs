@@ -111,7 +111,7 @@ namespace LorbeRia.CoreAPI.Controllers
             if (appValue != System.Configuration.ConfigurationManager.AppSettings["ApiTokenValue"].ToString())
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Invalid request token value detected in request" });
 
-            if (string.IsNullOrWhiteSpace(cust.BVN))
+            if (cust == null || string.IsNullOrWhiteSpace(cust.BVN))
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Customer BVN" });
 
             if (string.IsNullOrWhiteSpace(cust.firstname))
@@ -175,7 +175,7 @@ namespace LorbeRia.CoreAPI.Controllers
             if (appValue != System.Configuration.ConfigurationManager.AppSettings["ApiTokenValue"].ToString())
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Invalid request token value detected in request" });
 
-            if (string.IsNullOrWhiteSpace(cust.customerCode))
+            if (cust == null || string.IsNullOrWhiteSpace(cust.customerCode))
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Customer code must be supplied" });
 
             if (string.IsNullOrWhiteSpace(cust.mobilePhone))
@@ -222,10 +222,10 @@ namespace LorbeRia.CoreAPI.Controllers
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Invalid request token value detected in request" });
 
 
-            if (trans.crNarration == null && trans.drNarration == null) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Narration can not be empty" });
+            if (trans == null || trans.crNarration == null && trans.drNarration == null) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Narration can not be empty" });
             if (string.IsNullOrWhiteSpace(trans.crNarration) && string.IsNullOrWhiteSpace(trans.drNarration)) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Narration can not be empty" });
 
-            if (trans.amount == decimal.Zero) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Transaction amount must be greater than zero" });
+            if (trans.amount <= decimal.Zero) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Transaction amount must be greater than zero" });
             if (!APIUtil.isDecimal(trans.amount.ToString())) return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Transaction amount must be a decimal value" });
 
 
@@ -305,10 +305,10 @@ namespace LorbeRia.CoreAPI.Controllers
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Invalid request token value detected in request" });
 
 
-            if (trans.Amount == null) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Amount can not be empty" });
+            if (trans == null || trans.Amount == null) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Amount can not be empty" });
             if (string.IsNullOrWhiteSpace(trans.Customer)) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Customer can not be empty" });
 
-            if (trans.Amount == decimal.Zero) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Transaction amount must be greater than zero" });
+            if (trans.Amount <= decimal.Zero) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Transaction amount must be greater than zero" });
             if (!APIUtil.isDecimal(trans.Amount.ToString())) return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Transaction amount must be a decimal value" });
 
             if (trans.EffectiveDate == null) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Effective date is required and should be in this format:2020-10-13" });
@@ -741,7 +741,7 @@ namespace LorbeRia.CoreAPI.Controllers
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Invalid request token value detected in request" });
 
 
-            if (string.IsNullOrWhiteSpace(model.userName))
+            if (model == null || string.IsNullOrWhiteSpace(model.userName))
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Customer User Name must be supplied" });
 
 
@@ -856,7 +856,7 @@ namespace LorbeRia.CoreAPI.Controllers
 
 
 
-            if (string.IsNullOrWhiteSpace(loan.loanId.ToString()))
+            if (loan == null || string.IsNullOrWhiteSpace(loan.loanId.ToString()))
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Loan Id must be supplied" });
 
 

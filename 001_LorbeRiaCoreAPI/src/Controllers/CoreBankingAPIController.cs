@@ -44,7 +44,7 @@ namespace LorbeRia.CoreAPI.Controllers
                 return Request.CreateResponse(HttpStatusCode.BadRequest, new { Error = true, Message = "Invalid request token value detected in request" });
             }
 
-            if (trans.postLegType == null)
+            if (trans == null || trans.postLegType == null)
                 return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Post leg type is a required field" });
 
             if (trans.narration == null)
@@ -277,7 +277,7 @@ namespace LorbeRia.CoreAPI.Controllers
                     return new { Error = false, Message = "Operation was successful" };
                 }
 
-                return new { Error = false, Message = status };
+                return new { Error = true, Message = status };
             }
             catch (DbEntityValidationException e)
             {
@@ -285,7 +285,7 @@ namespace LorbeRia.CoreAPI.Controllers
                 string exactMessage = string.Join("; ", messageList);
                 string message = e.Message + "Exact Message " + exactMessage;
 
-                return new { Error = false, Message = message };
+                return new { Error = true, Message = message };
             }
             catch (Exception ex)
             {

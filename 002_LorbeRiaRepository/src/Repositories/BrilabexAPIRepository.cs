@@ -60,10 +60,10 @@ namespace LorbeRia.Repository.Repositories
             bool useSystemDate = false;
             var lastCustomers = db.ts_Banking_Customers.OrderByDescending(o => o.ID);
             string lastCustCode = lastCustomers.FirstOrDefault().CCode;
-            string lastDigits = lastCustCode.Substring(lastCustCode.Length - 2);
+            string lastDigits = lastCustCode.Substring(4);
             string codePrefix = lastCustCode.Substring(0, 4);
             int nextNumber = Convert.ToInt32(lastDigits) + 1;
-            string custCode = codePrefix + nextNumber.ToString();
+            string custCode = codePrefix + nextNumber.ToString().PadLeft(lastDigits.Length, '0');
             if (cust.customerType == "1" || cust.customerType == "2")
             {
                 useSystemDate = true;
@@ -112,7 +112,7 @@ namespace LorbeRia.Repository.Repositories
             {
                 ts_Banking_CASA casa = new ts_Banking_CASA
                 {
-                    AccountName = string.Format("{0} {1} {2}", cust.surname.Trim(), cust.firstname.Trim(), cust.othername.Trim()),
+                    AccountName = string.Format("{0} {1} {2}", cust.surname.Trim(), cust.firstname.Trim(), cust.othername?.Trim()).Trim(),
                     COTCreatedBy = "sys",
                     CoyCode = "1",
                     Approved = true,
@@ -154,7 +154,7 @@ namespace LorbeRia.Repository.Repositories
                 customer.CSName = cust.surname.Trim();
                 customer.CName = cust.othername.Trim();
                 customer.CFName = cust.firstname.Trim();
-                customer.CHPhone = cust.mobilePhone;
+                customer.CMphone = cust.mobilePhone;
 
                 return SaveAll();
 
@@ -169,9 +169,7 @@ namespace LorbeRia.Repository.Repositories
 
         private string generateBatchNumber()
         {
-            int id = db.ts_Finance_Transaction.Max(x => x.ID);
-            var trans = db.ts_Finance_Transaction.Find(id);
-            var batch = trans.BatchRef;
+            var batch = db.ts_Finance_Transaction.OrderByDescending(x => x.ID).Select(x => x.BatchRef).AsEnumerable().FirstOrDefault(x => int.TryParse(x, out int n));
             string batchRef = string.Empty;
             int i;
             int j;
@@ -324,7 +322,7 @@ namespace LorbeRia.Repository.Repositories
                             CreditAmount = 0,
                             IsCleared = true,
                             CustCode = trans.drCustomerAccount.Trim() != string.Empty ? trans.drCustomerAccount : trans.crCustomerAccount,
-                            ProductCode = trans.drProductCode.Trim() != string.Empty ? trans.drProductCode : trans.crCustomerAccount,
+                            ProductCode = trans.drProductCode.Trim() != string.Empty ? trans.drProductCode : trans.crProductCode,
                             Description = trans.drNarration.Trim() != string.Empty ? trans.drNarration : trans.crNarration
                         };
                         db.ts_Finance_CounterpartyTransaction.Add(counter);
@@ -372,7 +370,7 @@ namespace LorbeRia.Repository.Repositories
                             CreditAmount = trans.amount,
                             IsCleared = true,
                             CustCode = trans.crCustomerAccount.Trim() != string.Empty ? trans.crCustomerAccount : trans.drCustomerAccount,
-                            ProductCode = trans.crProductCode.Trim() != string.Empty ? trans.crProductCode : trans.drCustomerAccount,
+                            ProductCode = trans.crProductCode.Trim() != string.Empty ? trans.crProductCode : trans.drProductCode,
                             Description = trans.crNarration.Trim() != string.Empty ? trans.crNarration : trans.drNarration
                         };
                         db.ts_Finance_CounterpartyTransaction.Add(counter);
@@ -810,7 +808,7 @@ namespace LorbeRia.Repository.Repositories
                         else if (postingType == APIConstants.PostingType.CustomerToGL ||
                                 postingType == APIConstants.PostingType.GLToCustomer)
                         {
-                            bool isExist = false;
+                            bool isExist = isRefNumberExistInCounterParty(transMod.refNumber) || db.ts_Finance_CounterpartyTransaction.Local.Any(x => x.Ref == transMod.refNumber);
                             //do customer to g/l and g/l to customer
                             ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                             {
@@ -1007,7 +1005,7 @@ namespace LorbeRia.Repository.Repositories
                         RefNumber = ln.ProductAcctNo,
                         Tenor = (int)ln.Tenor,
                         TerminalDate = (DateTime)ln.TerminalDate
-                    }).First();
+                    }).FirstOrDefault();
 
 
         }
@@ -1029,7 +1027,7 @@ namespace LorbeRia.Repository.Repositories
                     Amount_Disbused = cust.Amount_Disbused,
                     Defaulted_Amount = cust.Defaulted_Amount,
                     Penal_Charge = cust.Penal_Charge
-                }).First();
+                }).FirstOrDefault();
                
                        
         }
@@ -1083,7 +1081,7 @@ namespace LorbeRia.Repository.Repositories
             catch (Exception)
             {
 
-                retVal = false;
+                throw;
             }
             return retVal;
         }

@@ -1,6 +1,7 @@
 namespace LorbeRia.Repository.ViewModels
 {
     using System;
+    using System.Linq;
     public class LoanViewModel
     {
         public int LoanId { get; set; }
@@ -14,7 +15,7 @@ namespace LorbeRia.Repository.ViewModels
 
         public string benficiaryName
         {
-            get { return CName.Trim() + " " + CFName.Trim() + " " + CSName.Trim(); }
+            get { return string.Join(" ", new[] { CName, CFName, CSName }.Where(n => !string.IsNullOrWhiteSpace(n)).Select(n => n.Trim())); }
         }
 
         public string loanAmount
