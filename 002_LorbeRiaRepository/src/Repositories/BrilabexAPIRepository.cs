@@ -562,7 +562,8 @@ namespace LorbeRia.Repository.Repositories
 
         private bool isRefNumberExistInCounterParty(string refNo)
         {
-            return db.ts_Finance_CounterpartyTransaction.Any(x => x.Ref.ToLower() == refNo.ToLower());
+            return db.ts_Finance_CounterpartyTransaction.Local.Any(x => string.Equals(x.Ref, refNo, StringComparison.OrdinalIgnoreCase))
+                || db.ts_Finance_CounterpartyTransaction.Any(x => x.Ref.ToLower() == refNo.ToLower());
         }
 
         public bool postTransaction(TransactionsModel trans)
@@ -808,7 +809,7 @@ namespace LorbeRia.Repository.Repositories
                         else if (postingType == APIConstants.PostingType.CustomerToGL ||
                                 postingType == APIConstants.PostingType.GLToCustomer)
                         {
-                            bool isExist = isRefNumberExistInCounterParty(transMod.refNumber) || db.ts_Finance_CounterpartyTransaction.Local.Any(x => x.Ref == transMod.refNumber);
+                            bool isExist = isRefNumberExistInCounterParty(transMod.refNumber);
                             //do customer to g/l and g/l to customer
                             ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                             {
