@@ -12,8 +12,6 @@ using System.Web.Http.Description;
 
 namespace LorbeRia.CoreAPI.Controllers
 {
-
-    #region snippet
     [RoutePrefix("api/v1")]
     public class APIController : ApiController
     {
@@ -142,9 +140,9 @@ namespace LorbeRia.CoreAPI.Controllers
 
             try
             {
-                var bb = repository.saveCustomer(cust);
-                if (!string.IsNullOrWhiteSpace(bb))
-                    return Request.CreateResponse(HttpStatusCode.Created, new { Error = false, Message = "Customer details has been successfully created with Account Number:  "+bb });
+                var accountNumber = repository.saveCustomer(cust);
+                if (!string.IsNullOrWhiteSpace(accountNumber))
+                    return Request.CreateResponse(HttpStatusCode.Created, new { Error = false, Message = "Customer details has been successfully created with Account Number:  "+accountNumber });
             }
             catch (Exception ex)
             {
@@ -189,8 +187,8 @@ namespace LorbeRia.CoreAPI.Controllers
 
             try
             {
-                var bb = repository.updateCustomer(cust);
-                if (bb)
+                var isUpdated = repository.updateCustomer(cust);
+                if (isUpdated)
                     return Request.CreateResponse(HttpStatusCode.Created, new { Error = false, Message = "Customer details has been successfully updated" });
             }
             catch (Exception ex)
@@ -271,8 +269,8 @@ namespace LorbeRia.CoreAPI.Controllers
                 if (!repository.isMisCodeValid(trans.misCode)) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "MisCode not found in Brilabex" });
                 if (!repository.isCompanyValid(trans.companyCode)) return Request.CreateResponse(HttpStatusCode.NotFound, new { Error = true, Message = "Company code not found in Brilabex" });
 
-                var bb = repository.doPostings(trans);
-                if (bb)
+                var isPosted = repository.doPostings(trans);
+                if (isPosted)
                     return Request.CreateResponse(HttpStatusCode.Created, new { Error = false, Message = "Operation was successful" });
             }
             catch (Exception ex)
@@ -325,8 +323,8 @@ namespace LorbeRia.CoreAPI.Controllers
             try
             {
 
-                var bb = repository.LoanApplication(trans);
-                if (bb != 0)
+                var rowsAffected = repository.LoanApplication(trans);
+                if (rowsAffected != 0)
                     return Request.CreateResponse(HttpStatusCode.Created, new { Error = false, Message = "Loan application was successful" });
             }
             catch (Exception ex)
@@ -442,7 +440,7 @@ namespace LorbeRia.CoreAPI.Controllers
 
         [Route("isAccountNumberValid/{accountNo}")]
         [HttpGet]
-        public HttpResponseMessage Getisaccountnumbervalid(string accountNo)
+        public HttpResponseMessage GetisAccountNumberValid(string accountNo)
         {
             string strError = string.Empty;
             //Checking if Authorization header is on the request otherwise request is not authorized.
@@ -884,7 +882,4 @@ namespace LorbeRia.CoreAPI.Controllers
             }
         }
     }
-
-
-    #endregion
 }

@@ -37,14 +37,13 @@ namespace LorbeRia.CoreAPI.Controllers
 
             IEnumerable<string> headerValues;
 
-            bool useMahHeaderIsInTheHouse = Request.Headers.TryGetValues(ApiTokenHeaderKey, out headerValues);
-            if (useMahHeaderIsInTheHouse == false)
+            bool doHeaderExist = Request.Headers.TryGetValues(ApiTokenHeaderKey, out headerValues);
+            if (doHeaderExist == false)
             {
                 return Request.CreateResponse(HttpStatusCode.Created, new { Error = true, Message = "Invalid request, your request must include " + ApiTokenHeaderKey });
             }
 
             string password = model.password;
-            string username = model.userName;
 
             bool isCredentialsValid = false;
             object returnData = null;
@@ -53,7 +52,7 @@ namespace LorbeRia.CoreAPI.Controllers
             if (mem != null)
             {
                 string passwordSalt = mem.passwordSalt;
-                string computedHash = APIUtil.EncryptPassword(password, 1, passwordSalt, System.Security.Cryptography.HashAlgorithm.Create("SHA1"));
+                string computedHash = APIUtil.EncryptPassword(password, 1, passwordSalt, HashAlgorithm.Create("SHA1"));
                 if (computedHash == mem.password)
                 {
                     isCredentialsValid = true;
@@ -87,7 +86,7 @@ namespace LorbeRia.CoreAPI.Controllers
 
         [HttpGet]
         [Route("loan/{id}")]
-        public HttpResponseMessage GetLoansAwaitingApprovals(int id)
+        public HttpResponseMessage GetLoan(int id)
         {
             var item = repository.GetLoanLease(id);
             if (item != null)

@@ -197,14 +197,14 @@ namespace LorbeRia.CoreAPI.Controllers
                     return new HttpResponseMessage() { StatusCode = HttpStatusCode.NoContent, ReasonPhrase = "No transaction sent" };
                 }
 
-                var isDebitOrCreditGreaterThanZero = trans.Any(x => x.glAccount == string.Empty || x.glAccount == null);
-                if (isDebitOrCreditGreaterThanZero == true)
+                var isGlAccountMissing = trans.Any(x => x.glAccount == string.Empty || x.glAccount == null);
+                if (isGlAccountMissing == true)
                 {
                     return new HttpResponseMessage() { StatusCode = HttpStatusCode.NotAcceptable, ReasonPhrase = "Error: Some of the GL Account are missing. Operation terminated" };
                 }
 
-                var isBalance = trans.Sum(x => x.amount);
-                if ((isBalance > (decimal)0.00) || (isBalance < (decimal)0.00))
+                var balance = trans.Sum(x => x.amount);
+                if ((balance > decimal.Zero) || (balance < decimal.Zero))
                 {
                     return new HttpResponseMessage() { StatusCode = HttpStatusCode.NotAcceptable, ReasonPhrase = "Transaction not balance" };
                 }
@@ -265,8 +265,8 @@ namespace LorbeRia.CoreAPI.Controllers
                     return Request.CreateResponse(HttpStatusCode.NoContent, new { Error = true, Message = "No transaction sent" });
                 }
 
-                var isBalance = trans.Sum(x => x.amount);
-                if ((isBalance > (decimal)0.00) || (isBalance < (decimal)0.00))
+                var balance = trans.Sum(x => x.amount);
+                if ((balance > decimal.Zero) || (balance < decimal.Zero))
                 {
                     return new { Error = true, Message = "Transaction not balance" };
                 }
