@@ -24,7 +24,7 @@ namespace LorbeRia.Repository.Repositories
             this.loanDB = _loanDB;
         }
 
-        #region Privates Methods
+        #region Private Methods
 
         private DateTime getSystemDate()
         {
@@ -50,12 +50,11 @@ namespace LorbeRia.Repository.Repositories
         public string saveCustomer(CustomerViewModel cust)
         {
             // individual == "1", corporate == "2"
-            int id = int.Parse("2");
+            int id = 2;
             cust.customerType = "2";//corporate
 
             string customerType = GetCustomerAccountType(id).AccountType;
             string accountNumber = db.GetNubanAccountNumber("1").FirstOrDefault();
-            string firstname = string.Empty, othername = string.Empty;
             string dob = null;
             bool useSystemDate = false;
             var lastCustomers = db.ts_Banking_Customers.OrderByDescending(o => o.ID);
@@ -67,8 +66,6 @@ namespace LorbeRia.Repository.Repositories
             if (cust.customerType == "1" || cust.customerType == "2")
             {
                 useSystemDate = true;
-                firstname = cust.firstname;
-                othername = cust.othername;
                 dob = cust.dateOfBirth;
             }
 
@@ -77,7 +74,7 @@ namespace LorbeRia.Repository.Repositories
                 CCode = custCode.Trim(),
                 CusTypeS = cust.customerType.Trim(),
                 CTName = customerType.Trim(),
-                CCDate = useSystemDate ? getSystemDate() : LorbeRia.Repository.Utils.APIUtil.ConvertDateTimeToCurrentCulture(dob),
+                CCDate = useSystemDate ? getSystemDate() : APIUtil.ConvertDateTimeToCurrentCulture(dob),
                 CSName = cust.surname.Trim(),
                 CName = cust.othername,
                 CFName = cust.firstname.Trim(),
@@ -121,7 +118,7 @@ namespace LorbeRia.Repository.Repositories
                     DateCreated = getSystemDate(),
                     Email = true,
                     NubanAccountNumber = accountNumber,
-                    ProductAcctNo = accountNumber.ToString(),
+                    ProductAcctNo = accountNumber,
                     CustCode = custCode
                 };
                 db.ts_Banking_CASA.Add(casa);
@@ -165,21 +162,18 @@ namespace LorbeRia.Repository.Repositories
 
         #endregion Customer Setup
 
-        #region Post transction Methods
+        #region Post transaction Methods
 
         private string generateBatchNumber()
         {
-            var batch = db.ts_Finance_Transaction.OrderByDescending(x => x.ID).Select(x => x.BatchRef).AsEnumerable().FirstOrDefault(x => int.TryParse(x, out int n));
+            var batch = db.ts_Finance_Transaction.OrderByDescending(x => x.ID).Select(x => x.BatchRef).AsEnumerable().FirstOrDefault(x => int.TryParse(x, out _));
             string batchRef = string.Empty;
-            int i;
-            int j;
-            if (int.TryParse(batch, out j))
+            int lastBatch;
+            if (int.TryParse(batch, out lastBatch))
             {
-                 i = int.Parse(batch) + 1;
-                 batchRef = i.ToString();
+                batchRef = (lastBatch + 1).ToString();
             }
-           
-           
+
             return batchRef.PadLeft(10, '0');
         }
 
@@ -211,7 +205,7 @@ namespace LorbeRia.Repository.Repositories
         public bool doPostings(TransactionViewModel trans)
         {
             int postType = Convert.ToInt32(trans.postingType);
-            int debitAmt = int.Parse(trans.transactionType);
+            string applicationId = int.Parse(trans.transactionType).ToString();
             DateTime valueDate = getSystemDate();
             string batchRef = generateBatchNumber();
             string time = DateTime.Now.TimeOfDay.Hours.ToString() +":"+ DateTime.Now.TimeOfDay.Minutes.ToString();
@@ -223,7 +217,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -249,7 +243,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -283,7 +277,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -331,7 +325,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -410,7 +404,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -439,7 +433,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -495,7 +489,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -524,7 +518,7 @@ namespace LorbeRia.Repository.Repositories
                     {
                         ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                         {
-                            ApplicationID = Convert.ToString(debitAmt),
+                            ApplicationID = applicationId,
                             Approved = true,
                             ApprovedBy = trans.approvedBy,
                             BatchRef = batchRef,
@@ -569,7 +563,7 @@ namespace LorbeRia.Repository.Repositories
         public bool postTransaction(TransactionsModel trans)
         {
             int postType = Convert.ToInt32(trans.postingType);
-            string debitAmt = int.Parse(trans.transactionType).ToString();
+            string applicationId = int.Parse(trans.transactionType).ToString();
             DateTime valueDate = getSystemDate();
             string time = DateTime.Now.ToString("hh:mm tt");
             int postLegType = int.Parse(trans.postLegType);
@@ -579,7 +573,7 @@ namespace LorbeRia.Repository.Repositories
 
                 ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                 {
-                    ApplicationID = debitAmt,
+                    ApplicationID = applicationId,
                     Approved = true,
                     ApprovedBy = trans.approvedBy,
                     BatchRef = trans.refNumber,
@@ -604,7 +598,7 @@ namespace LorbeRia.Repository.Repositories
             {
                 ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                 {
-                    ApplicationID = debitAmt,
+                    ApplicationID = applicationId,
                     Approved = true,
                     ApprovedBy = trans.approvedBy,
                     BatchRef = trans.refNumber,
@@ -651,7 +645,7 @@ namespace LorbeRia.Repository.Repositories
             {
                 ts_Finance_Transaction finTrans = new ts_Finance_Transaction
                 {
-                    ApplicationID = debitAmt,
+                    ApplicationID = applicationId,
                     Approved = true,
                     ApprovedBy = trans.approvedBy,
                     BatchRef = trans.refNumber,
@@ -713,8 +707,8 @@ namespace LorbeRia.Repository.Repositories
             else
             {
                 //Check that the debit and credit amount are balanced.
-                decimal debitAmt = trans.Where(x => x.postLegType == "1").Sum(x => x.amount);
-                decimal creditAmt = trans.Where(x => x.postLegType == "2").Sum(x => x.amount);
+                decimal creditAmt = trans.Where(x => x.postLegType == APIConstants.PostLegType.Credit.ToString()).Sum(x => x.amount);
+                decimal debitAmt = trans.Where(x => x.postLegType == APIConstants.PostLegType.Debit.ToString()).Sum(x => x.amount);
                 if ((debitAmt - creditAmt) > 0)
                 {
                     message = "Transaction not balance";
@@ -857,7 +851,6 @@ namespace LorbeRia.Repository.Repositories
                                     Description = transMod.narration.Trim()
                                 };
                                 db.ts_Finance_CounterpartyTransaction.Add(counter);
-                                isExist = true;
                             }
 
                         }
@@ -879,13 +872,10 @@ namespace LorbeRia.Repository.Repositories
 
         private string GenerateControlRefNo()
         {
-            string ControlRef = string.Empty;
             string Ref = "0000000";
             int maxId = db.APIRawTransactions.Max(x => (int?)x.ID).GetValueOrDefault();
             Ref = Ref + (maxId + 1);
-            ControlRef = "REF" + APIUtil.Right(Ref, 7);
-            return ControlRef;
-            
+            return "REF" + APIUtil.Right(Ref, 7);
         }
 
         public string postRawBulkTransaction(IEnumerable<TransactionsModel> trans)
@@ -936,7 +926,7 @@ namespace LorbeRia.Repository.Repositories
         {
             return !db.ts_Finance_ChartOfAccount.Any(x => x.AccountID == glAccount);
         }
-        #endregion Post transction Methods
+        #endregion Post transaction Methods
 
         #region Loan Processing
 
@@ -1013,8 +1003,7 @@ namespace LorbeRia.Repository.Repositories
 
         public LoanBVNViewModel GetLoanLeaseBVN(string BVN)
         {
-            var result = new LoanBVNViewModel();
-            ObjectResult<LorbeRia.Entities.DataStore.spd_Banking_CreditStatusByBVN_Result> query = db.spd_Banking_CreditStatusByBVN(BVN);
+            ObjectResult<spd_Banking_CreditStatusByBVN_Result> query = db.spd_Banking_CreditStatusByBVN(BVN);
             return query.Select(cust => new LoanBVNViewModel
                 {
                     BVN=cust.BVN,
@@ -1029,16 +1018,11 @@ namespace LorbeRia.Repository.Repositories
                     Defaulted_Amount = cust.Defaulted_Amount,
                     Penal_Charge = cust.Penal_Charge
                 }).FirstOrDefault();
-               
-                       
         }
 
         public List<spd_ViewRepaymentSchedule_Result2> GetRepaymentSchedule(string AccountNo)
         {
-            List<spd_ViewRepaymentSchedule_Result2> results= new List<spd_ViewRepaymentSchedule_Result2>();
-            results = db.spd_ViewRepaymentSchedule(AccountNo).ToList();
-            return results;
-
+            return db.spd_ViewRepaymentSchedule(AccountNo).ToList();
         }
         public int LoanApplication(LoanApplicationModel trans)
         {
@@ -1056,35 +1040,25 @@ namespace LorbeRia.Repository.Repositories
         }
         public bool ApproveOrDisapproveLoan(LoanApprovalModel loan)
         {
-            bool retVal = false;
-            try
+            var record = loanDB.ts_Banking_LoanLease.Find(loan.loanId);
+            if (record == null)
+                return false;
+            if (loan.approvalType == 1)
             {
-                var record = loanDB.ts_Banking_LoanLease.Find(loan.loanId);
-                if (record == null)
-                    return false;
-                if (loan.approvalType == 1)
-                {
-                    record.ApprovalComment = loan.approvalComment;
-                    record.Approved = true;
-                    record.ApprovedBy = loan.approvedBy;
-                    record.DateApproved = DateTime.UtcNow;
-                }
-
-                else
-                {
-                    record.ApprovalComment = loan.approvalComment;
-                    record.Disapprove = true;
-                }
-                loanDB.SaveChanges();
-
-                retVal = true;
+                record.ApprovalComment = loan.approvalComment;
+                record.Approved = true;
+                record.ApprovedBy = loan.approvedBy;
+                record.DateApproved = DateTime.UtcNow;
             }
-            catch (Exception)
+
+            else
             {
-
-                throw;
+                record.ApprovalComment = loan.approvalComment;
+                record.Disapprove = true;
             }
-            return retVal;
+            loanDB.SaveChanges();
+
+            return true;
         }
         #endregion Loan Processing
 
